@@ -41,6 +41,7 @@ namespace MantisUpdater {
 		}
 
 		void DebugWriteLine(string message) {
+			System.Diagnostics.Debug.WriteLine(message);
 		}
 
 		async void OnButtonClicked(object sender,EventArgs args) {
