@@ -10,8 +10,9 @@ using Xamarin.Forms.Internals;
 namespace MantisUpdater.Host {
 	public class Platform: IPlatformServices, ISystemResourcesProvider {
 		public static ContentPage Start() {
-			Device.PlatformServices=new Platform();
-			DependencyService.RegisterSingleton<ISystemResourcesProvider>(new Platform());
+			var platform=new Platform();
+			Device.PlatformServices=platform;
+			DependencyService.RegisterSingleton<ISystemResourcesProvider>(platform);
 			return (ContentPage)new App().MainPage;
 		}
 
