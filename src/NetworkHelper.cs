@@ -193,6 +193,11 @@ namespace MantisUpdater
                 // exchange, so they count as network failures too.
                 connection = ConnectionResult.NetworkError;
             }
+            catch (SshOperationTimeoutException)
+            {
+                // A device that does not answer within the connect timeout counts as a network failure.
+                connection = ConnectionResult.NetworkError;
+            }
 
             return connection;
         }

@@ -1,7 +1,9 @@
 namespace MantisUpdater.Tests
 {
     using System;
+    using System.Net;
     using System.Net.NetworkInformation;
+    using System.Net.Sockets;
     using System.Threading.Tasks;
     using Xunit;
 
@@ -23,6 +25,16 @@ namespace MantisUpdater.Tests
             Assert.Equal(ConnectionResult.AuthError, NetworkHelper.TestConnection("127.0.0.1", "pi", "wrong"));
             Assert.Equal(ConnectionResult.NetworkError, NetworkHelper.TestConnection("127.0.0.2", "pi", "raspberry"));
             Assert.Equal(ConnectionResult.None, NetworkHelper.TestConnection("", "pi", "raspberry"));
+            var silent = new TcpListener(IPAddress.Parse("127.0.0.3"), 22);
+            silent.Start();
+            try
+            {
+                Assert.Equal(ConnectionResult.NetworkError, NetworkHelper.TestConnection("127.0.0.3", "pi", "raspberry"));
+            }
+            finally
+            {
+                silent.Stop();
+            }
         }
 
         [Fact]
